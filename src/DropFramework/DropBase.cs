@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ELLEDEX.DropFramework
+{
+    public abstract class DropBase : ScriptableObject
+    {
+        public abstract DropEntry.DropType eDropType { get; }
+    }
+}
