@@ -23,6 +23,7 @@ CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 Scene scene = new Scene(Directory.CreateTempSubdirectory("elledex-example").FullName);
 Entity player = scene.dictEntities["player"];
 bool bLifetimeStatsLoaded = false;
+int iFloorIndex = 0;
 
 scene.Tracker.OnStatTrackingStopped += (_runStats, _bDiscardStats) =>
 {
@@ -83,10 +84,16 @@ bool bRunCommand(string[] _arWords)
         case "tutorial": GameStateManager.bInTutorial = _arWords[1] == "on"; break;
         case "start": scene.Tracker.StartStatTracking(); break;
         case "pause": scene.Tracker.PauseStatTracking(); break;
-        case "stop": scene.Tracker.StopStatTracking(_arWords[1] == "win", _arWords[1] == "discard"); break;
-        case "floor": scene.Dungeon.StartFloor(scene.Floor); break;
+        case "stop":
+            scene.Tracker.StopStatTracking(_arWords[1] == "win", _arWords[1] == "discard");
+            iFloorIndex = 0;
+            break;
+        case "floor": scene.Dungeon.StartFloor(scene.Floor, iFloorIndex++); break;
         case "room": scene.Dungeon.EnterRoom(new DungeonRoomSlot(Enum.Parse<DungeonEncounterType>(_arWords[1], true))); break;
-        case "finish": scene.Dungeon.FinishFloor(_arWords[1] == "next"); break;
+        case "finish":
+            scene.Dungeon.FinishFloor(_arWords[1] == "next");
+            iFloorIndex = _arWords[1] == "next" ? iFloorIndex : 0;
+            break;
         case "wait":
             Time.deltaTime = float.Parse(_arWords[1]);
             scene.Send("Update");

@@ -59,7 +59,6 @@ namespace ELLEDEX.StatTrackingSystem
                 ModifyStat(statValue.Key, statValue.Value);
             }
             m_liEarnedMedalTiers.AddRange(_runStats.m_liEarnedMedalTiers);
-            SortEarnedMedalList();
         }
     }
 }

@@ -19,17 +19,15 @@ namespace ELLEDEX.DungeonSystem.DungeonGeneration
 
         public static GameClock DungeonClock { get; } = new GameClock();
 
-        private int m_iFloorNumber;
-
         public DungeonFloorData FloorData { get; private set; }
         public RuntimeRoomData CurrentRoomRuntimeData { get; private set; }
 
         /// <summary>
-        /// Starts the next floor; the first floor of a dungeon restarts the clock.
+        /// Starts a floor; the first floor (index 0) of a dungeon restarts the clock.
         /// </summary>
-        public void StartFloor(DungeonFloorData _floorData)
+        public void StartFloor(DungeonFloorData _floorData, int _iFloorIndex)
         {
-            if (m_iFloorNumber++ == 0)
+            if (_iFloorIndex == 0)
             {
                 DungeonClock.Restart();
             }
@@ -45,10 +43,6 @@ namespace ELLEDEX.DungeonSystem.DungeonGeneration
 
         public void FinishFloor(bool _bHasNextFloor)
         {
-            if (!_bHasNextFloor)
-            {
-                m_iFloorNumber = 0;
-            }
             OnDungeonFloorFinished?.Invoke(_bHasNextFloor);
         }
 
