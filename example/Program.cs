@@ -23,6 +23,7 @@ CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 Scene scene = new Scene(Directory.CreateTempSubdirectory("elledex-example").FullName);
 Entity player = scene.dictEntities["player"];
 bool bLifetimeStatsLoaded = false;
+// The floor of the dungeon being played: 0 after a run stops or the last floor is finished.
 int iFloorIndex = 0;
 
 scene.Tracker.OnStatTrackingStopped += (_runStats, _bDiscardStats) =>
@@ -92,7 +93,10 @@ bool bRunCommand(string[] _arWords)
         case "room": scene.Dungeon.EnterRoom(new DungeonRoomSlot(Enum.Parse<DungeonEncounterType>(_arWords[1], true))); break;
         case "finish":
             scene.Dungeon.FinishFloor(_arWords[1] == "next");
-            iFloorIndex = _arWords[1] == "next" ? iFloorIndex : 0;
+            if (_arWords[1] != "next")
+            {
+                iFloorIndex = 0;
+            }
             break;
         case "wait":
             Time.deltaTime = float.Parse(_arWords[1]);
