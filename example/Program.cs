@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using ELLEDEX.DropFramework;
 using ELLEDEX.DungeonSystem.DungeonRoom;
-using ELLEDEX.Encounter;
 using ELLEDEX.Entities;
 using ELLEDEX.Entities.SubComponents;
 using ELLEDEX.EntityAbilities;
@@ -17,7 +15,6 @@ using ELLEDEX.SaveLoad;
 using ELLEDEX.StatTrackingSystem.EventListener;
 using Example;
 using LB_Utility.Unity.EventManager;
-using UnityEngine;
 
 CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 Scene scene = new Scene(Directory.CreateTempSubdirectory("elledex-example").FullName);
@@ -98,27 +95,12 @@ bool bRunCommand(string[] _arWords)
                 iFloorIndex = 0;
             }
             break;
-        case "wait":
-            Time.deltaTime = float.Parse(_arWords[1]);
-            scene.Send("Update");
-            break;
-        case "drop":
-            UnityEventManager<DropEvent>.Instance.TriggerEvent(new DropDataCreatedEvent { m_liDropData = new List<RuntimeDropData>
-            {
-                new RuntimeDropData { m_bCanDropFromPool = _arWords.Length < 4, Drop = scene.dictDrops[_arWords[1] + " " + _arWords[2]] }
-            } });
-            break;
-        case "pickup":
-            UnityEventManager<DropEvent>.Instance.TriggerEvent(new DropPickUpEvent { m_dropObject = new DropObject(scene.dictDrops[_arWords[1] + " " + _arWords[2]].DropBase) });
-            break;
-        case "encounter":
-            UnityEventManager<EncounterEvent>.Instance.TriggerEvent(new EncounterCompletedEvent { m_encounter = scene.dictEncounters[_arWords[1]] });
-            break;
+        case "wait": scene.Wait(float.Parse(_arWords[1])); break;
+        case "drop": scene.Drop(_arWords[1] + " " + _arWords[2], _arWords.Length < 4); break;
+        case "pickup": scene.PickUp(_arWords[1] + " " + _arWords[2]); break;
+        case "encounter": scene.Complete(_arWords[1]); break;
         case "meet": scene.dictEntities[_arWords[1]].OnEncounteredInDungeon(); break;
-        case "hit":
-            DamageTakenOfType damage = new DamageTakenOfType { m_eHealthType = Enum.Parse<EntityHealth.HealthType>(_arWords[1], true), m_fDamage = float.Parse(_arWords[2]) };
-            UnityEventManager<EntityEvent>.Instance.TriggerEvent(new EntityTakeDamageEvent { m_entitySender = player, m_arDamageTakenOfType = new[] { damage } });
-            break;
+        case "hit": scene.Hit("player", Enum.Parse<EntityHealth.HealthType>(_arWords[1], true), float.Parse(_arWords[2])); break;
         case "heal":
             UnityEventManager<EntityEvent>.Instance.TriggerEvent(new EntityHitpointModifiedEvent { m_entitySender = player, m_fActualModifyAmount = float.Parse(_arWords[1]) });
             break;
@@ -126,16 +108,8 @@ bool bRunCommand(string[] _arWords)
             UnityEventManager<EntityEvent>.Instance.TriggerEvent(new EntityGainedShieldEvent { m_entitySender = player, m_fShieldAmountGained = float.Parse(_arWords[1]) });
             break;
         case "kill":
-            // The foe's effects are those the named ability left on it.
-            Entity foe = scene.dictEntities[_arWords[1]];
             EntityDestroyData.DestroyReason eReason = Enum.Parse<EntityDestroyData.DestroyReason>(_arWords[2] == "soul" ? "SoulDefeat" : _arWords[2], true);
-            List<EffectGroupRemovalData> liEffects = foe.SubComponent<EntityEffectHandler>().liEffectGroupRemovalTimeline;
-            liEffects.Clear();
-            if (_arWords.Length > 3)
-            {
-                liEffects.Add(new EffectGroupRemovalData(scene.dictAbilities[_arWords[3]]));
-            }
-            UnityEventManager<EntityEvent>.Instance.TriggerEvent(new EntityDestroyedEvent { m_entitySender = foe, m_destroyData = new EntityDestroyData { m_eDestroyReason = eReason } });
+            scene.Kill(_arWords[1], eReason, _arWords.Skip(3).Take(1).ToArray());
             break;
         case "cast":
             Entity caster = _arWords.Length > 2 ? scene.dictEntities[_arWords[2]] : player;

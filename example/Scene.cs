@@ -1,5 +1,6 @@
 // The host's part, playing the engine: creates what the scene and its assets hold, fills their
-// serialized fields as the inspector would, and sends Awake.
+// serialized fields as the inspector would, and sends Awake. It also raises the game events that the
+// example's commands and the tests stand in for.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -13,10 +14,12 @@ using ELLEDEX.Entities;
 using ELLEDEX.Entities.PossessionSystem;
 using ELLEDEX.Entities.SubComponents;
 using ELLEDEX.EntityAbilities;
+using ELLEDEX.Encounter;
 using ELLEDEX.PlayerProgression;
 using ELLEDEX.SaveLoad;
 using ELLEDEX.StatTrackingSystem;
 using ELLEDEX.StatTrackingSystem.EventListener;
+using LB_Utility.Unity.EventManager;
 using UnityEngine;
 using UnityEngine.Localization;
 using static ELLEDEX.CharacterCreation.Items.CustomizationPieceType;
@@ -100,6 +103,45 @@ namespace Example
             {
                 gameObject.SendMessage(_strMessage);
             }
+        }
+
+        /// <summary>Passes game time: sets the frame time and sends Update.</summary>
+        public void Wait(float _fSeconds)
+        {
+            Time.deltaTime = _fSeconds;
+            Send("Update");
+        }
+
+        public void Hit(string _strEntity, EntityHealth.HealthType _eHealthType, float _fDamage)
+        {
+            DamageTakenOfType damage = new DamageTakenOfType { m_eHealthType = _eHealthType, m_fDamage = _fDamage };
+            UnityEventManager<EntityEvent>.Instance.TriggerEvent(new EntityTakeDamageEvent { m_entitySender = dictEntities[_strEntity], m_arDamageTakenOfType = new[] { damage } });
+        }
+
+        /// <summary>Destroys the entity, with the effects of the named abilities on it.</summary>
+        public void Kill(string _strEntity, EntityDestroyData.DestroyReason _eReason, params string[] _arAbilities)
+        {
+            Entity entity = dictEntities[_strEntity];
+            List<EffectGroupRemovalData> liEffects = entity.SubComponent<EntityEffectHandler>().liEffectGroupRemovalTimeline;
+            liEffects.Clear();
+            liEffects.AddRange(_arAbilities.Select(_strAbility => new EffectGroupRemovalData(dictAbilities[_strAbility])));
+            UnityEventManager<EntityEvent>.Instance.TriggerEvent(new EntityDestroyedEvent { m_entitySender = entity, m_destroyData = new EntityDestroyData { m_eDestroyReason = _eReason } });
+        }
+
+        public void Drop(string _strDrop, bool _bCanDropFromPool)
+        {
+            RuntimeDropData dropData = new RuntimeDropData { m_bCanDropFromPool = _bCanDropFromPool, Drop = dictDrops[_strDrop] };
+            UnityEventManager<DropEvent>.Instance.TriggerEvent(new DropDataCreatedEvent { m_liDropData = new List<RuntimeDropData> { dropData } });
+        }
+
+        public void PickUp(string _strDrop)
+        {
+            UnityEventManager<DropEvent>.Instance.TriggerEvent(new DropPickUpEvent { m_dropObject = new DropObject(dictDrops[_strDrop].DropBase) });
+        }
+
+        public void Complete(string _strEncounter)
+        {
+            UnityEventManager<EncounterEvent>.Instance.TriggerEvent(new EncounterCompletedEvent { m_encounter = dictEncounters[_strEncounter] });
         }
 
         public GameplayStat_SO GetStat(string _strName) => liStats.First(_stat => _stat.name == _strName);

@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using ELLEDEX.DropFramework;
 using ELLEDEX.DungeonSystem.DungeonRoom;
-using ELLEDEX.Encounter;
 using ELLEDEX.Entities;
 using ELLEDEX.Entities.PossessionSystem;
 using ELLEDEX.Entities.SubComponents;
@@ -63,46 +60,10 @@ namespace Tests
 
         protected Entity Get(string _strEntity) => m_scene.dictEntities[_strEntity];
 
-        protected void Wait(float _fSeconds)
-        {
-            Time.deltaTime = _fSeconds;
-            m_scene.Send("Update");
-        }
-
         protected void Room(DungeonEncounterType _eType) => m_scene.Dungeon.EnterRoom(new DungeonRoomSlot(_eType));
 
         protected static void Raise<T>(T _event) where T : EntityEvent => UnityEventManager<EntityEvent>.Instance.TriggerEvent(_event);
 
-        protected void Hit(EntityHealth.HealthType _eType, string _strEntity = "player")
-        {
-            Raise(new EntityTakeDamageEvent { m_entitySender = Get(_strEntity), m_arDamageTakenOfType = new[] { new DamageTakenOfType { m_eHealthType = _eType, m_fDamage = 5f } } });
-        }
-
-        protected void Kill(string _strEntity, EntityDestroyData.DestroyReason _eReason, params string[] _arAbilities)
-        {
-            List<EffectGroupRemovalData> liEffects = Get(_strEntity).SubComponent<EntityEffectHandler>().liEffectGroupRemovalTimeline;
-            liEffects.Clear();
-            foreach (string strAbility in _arAbilities)
-            {
-                liEffects.Add(new EffectGroupRemovalData(m_scene.dictAbilities[strAbility]));
-            }
-            Raise(new EntityDestroyedEvent { m_entitySender = Get(_strEntity), m_destroyData = new EntityDestroyData { m_eDestroyReason = _eReason } });
-        }
-
-        protected void Drop(string _strDrop, bool _bCanDropFromPool = true)
-        {
-            RuntimeDropData dropData = new RuntimeDropData { m_bCanDropFromPool = _bCanDropFromPool, Drop = m_scene.dictDrops[_strDrop] };
-            UnityEventManager<DropEvent>.Instance.TriggerEvent(new DropDataCreatedEvent { m_liDropData = new List<RuntimeDropData> { dropData } });
-        }
-
-        protected void PickUp(string _strDrop)
-        {
-            UnityEventManager<DropEvent>.Instance.TriggerEvent(new DropPickUpEvent { m_dropObject = new DropObject(m_scene.dictDrops[_strDrop].DropBase) });
-        }
-
-        protected void Complete(string _strEncounter)
-        {
-            UnityEventManager<EncounterEvent>.Instance.TriggerEvent(new EncounterCompletedEvent { m_encounter = m_scene.dictEncounters[_strEncounter] });
-        }
+        protected void Hit(EntityHealth.HealthType _eType, string _strEntity = "player") => m_scene.Hit(_strEntity, _eType, 5f);
     }
 }

@@ -50,10 +50,10 @@ namespace Tests
                 m_scene.Dungeon.FinishFloor(true);
             }
             m_scene.Dungeon.FinishFloor(false);
-            Kill("slime", Defeat, "fireball", "fireball", "frostbolt");
-            Kill("skeleton", SoulDefeat, "fireball");
-            Kill("golem", Defeat, "fireball");
-            Kill("slime", Despawn, "fireball");
+            m_scene.Kill("slime", Defeat, "fireball", "fireball", "frostbolt");
+            m_scene.Kill("skeleton", SoulDefeat, "fireball");
+            m_scene.Kill("golem", Defeat, "fireball");
+            m_scene.Kill("slime", Despawn, "fireball");
             Tracker.StopStatTracking(true, false);
 
             Assert.Equal(new[] { 3, 2, 2, 2, 1, 1, 3 }, Lifetime("playerHit", "floorCompletionWithoutTakingDamage", "foesDefeated", "slimeDestroyed", "golemDestroyed", "uniqueSpellsDefeat", "fireballDefeats"));
@@ -64,25 +64,25 @@ namespace Tests
         {
             Tracker.StartStatTracking();
             m_scene.Dungeon.StartFloor(m_scene.Floor, 0);
-            Drop("artifact amulet");
-            Drop("artifact amulet");
-            Drop("artifact ring", false);
-            PickUp("artifact amulet");
-            PickUp("artifact amulet");
-            PickUp("consumable potion");
-            PickUp("consumable potion");
+            m_scene.Drop("artifact amulet", true);
+            m_scene.Drop("artifact amulet", true);
+            m_scene.Drop("artifact ring", false);
+            m_scene.PickUp("artifact amulet");
+            m_scene.PickUp("artifact amulet");
+            m_scene.PickUp("consumable potion");
+            m_scene.PickUp("consumable potion");
             Room(DungeonEncounterType.Combat);
-            Complete("challenge");
+            m_scene.Complete("challenge");
             Room(DungeonEncounterType.Challenge);
-            Complete("challenge");
-            Complete("secret");
+            m_scene.Complete("challenge");
+            m_scene.Complete("secret");
             GameStateManager.eGameState = GameStateManager.GameState.Menu;
             Get("slime").OnEncounteredInDungeon();
             GameStateManager.eGameState = GameStateManager.GameState.OnFloor;
             Get("skeleton").OnEncounteredInDungeon();
             foreach (int iSeconds in new[] { 600, 800, 900 })
             {
-                Wait(iSeconds);
+                m_scene.Wait(iSeconds);
                 m_scene.Dungeon.FinishFloor(true);
                 m_scene.Dungeon.StartFloor(m_scene.Floor, 1);
             }
@@ -105,7 +105,7 @@ namespace Tests
                 }
                 Tracker.StartStatTracking();
                 m_scene.Dungeon.StartFloor(m_scene.Floor, 0);
-                Wait(90);
+                m_scene.Wait(90);
                 Tracker.StopStatTracking(i != 1, i == 3);
             }
 
@@ -140,9 +140,9 @@ namespace Tests
         public void RunEndAwardsHighestMedalTiersAndAdvancesPursuits()
         {
             Tracker.StartStatTracking();
-            Kill("slime", Defeat);
-            Complete("secret");
-            Complete("secret");
+            m_scene.Kill("slime", Defeat);
+            m_scene.Complete("secret");
+            m_scene.Complete("secret");
             Tracker.StopStatTracking(true, false);
 
             Assert.Equal(new[] { 150, 40 }, Tracker.LifeTimeStats.liEarnedMedalTiers.Select(_tier => _tier.iPursuitPoints));
@@ -156,7 +156,7 @@ namespace Tests
 
             GameStateManager.bInTutorial = true;
             Tracker.StartStatTracking();
-            Complete("secret");
+            m_scene.Complete("secret");
             Tracker.StopStatTracking(true, false);
             Assert.Equal(2, Tracker.LifeTimeStats.liEarnedMedalTiers.Count);
             Assert.Equal(190, Lifetime("totalPursuitPointsEarned"));
@@ -167,9 +167,9 @@ namespace Tests
         public void PursuitLevelsLoadFromLifetimeMedalsAndPieceCountsAfterProgression()
         {
             Tracker.StartStatTracking();
-            Kill("slime", Defeat);
-            Kill("slime", Defeat);
-            Kill("slime", Defeat);
+            m_scene.Kill("slime", Defeat);
+            m_scene.Kill("slime", Defeat);
+            m_scene.Kill("slime", Defeat);
             Tracker.StopStatTracking(true, false);
             m_scene.Listener.CheatAddPursuitPoints("Pursuit_Slayer", 50);
             Assert.Equal(170, Slayer.iEarnedPursuitPoints);
