@@ -187,7 +187,7 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
         {
             for (int i = 0; i < m_arRuntimePursuitData.Length; ++i)
             {
-                m_arRuntimePursuitData[i].LoadUnlockedCustizationPieces();
+                m_arRuntimePursuitData[i]?.LoadUnlockedCustizationPieces();
             }
             LoadLockedCustomizationPieces();
         }
@@ -220,7 +220,7 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
 		{
 			for(int i= 0; i < m_arRuntimePursuitData.Length; ++i)
 			{
-				m_arRuntimePursuitData[i].Dispose();
+				m_arRuntimePursuitData[i]?.Dispose();
 			}
 			m_arRuntimePursuitData= null;
 			arGameplayPursuits= null;
@@ -230,7 +230,7 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
 		{
 			for(int i= 0; i < m_arRuntimePursuitData.Length; ++i)
 			{
-				m_arRuntimePursuitData[i].LoadPursuitLevel();
+				m_arRuntimePursuitData[i]?.LoadPursuitLevel();
 			}
 		}
 
@@ -287,6 +287,9 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
             int iTotalPursuitPointsGained = 0;
             for (int i = 0; i < m_arRuntimePursuitData.Length; ++i)
             {
+                if (m_arRuntimePursuitData[i] == null)
+                    continue;
+
                 bUnlockedCharacterCustomizationPieces = m_arRuntimePursuitData[i].bAddPursuitPoints(99999) || bUnlockedCharacterCustomizationPieces;
                 iTotalPursuitPointsGained += 99999;
             }
@@ -311,7 +314,7 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
             for (int i = 0; i < m_arRuntimePursuitData.Length; ++i)
             {
                 RuntimePursuitData runtimePursuitData = m_arRuntimePursuitData[i];
-                if (runtimePursuitData.PursuitSO.name == _strPursuit)
+                if (runtimePursuitData?.PursuitSO.name == _strPursuit)
                 {
                     bool bUnlockedCharacterCustomizationPieces = runtimePursuitData.bAddPursuitPoints(_iPoints);
                     // The total stat and save are touched only when points unlocked customization

@@ -19,6 +19,15 @@ namespace Tests
         private RuntimePursuitData Slayer => m_scene.Listener.arRuntimePursuitData[0];
         private RuntimePursuitData Seeker => m_scene.Listener.arRuntimePursuitData[1];
 
+        /// <summary>Rebuilds the listener with an empty entry after the pursuits, whose slot stays null.</summary>
+        private void AddEmptyPursuitEntry()
+        {
+            GameplayPursuit_SO[] arPursuits = StatTrackingEventListener.arGameplayPursuits.Append(null).ToArray();
+            m_scene.Listener.gameObject.SendMessage("OnDestroy");
+            m_scene.Listener.Fill("m_arGameplayPursuits", arPursuits).gameObject.SendMessage("Awake");
+            Load(GameStateManager.GameState.OnFloor);
+        }
+
         [Fact]
         public void EventsCountOnlyWhileARunIsTrackedAndPauseKeepsTheUniqueSets()
         {
@@ -166,6 +175,7 @@ namespace Tests
         [Fact]
         public void PursuitLevelsLoadFromLifetimeMedalsAndPieceCountsAfterProgression()
         {
+            AddEmptyPursuitEntry();
             Tracker.StartStatTracking();
             m_scene.Kill("slime", Defeat);
             m_scene.Kill("slime", Defeat);
@@ -201,6 +211,7 @@ namespace Tests
         [Fact]
         public void CheatsMaxEveryPursuitOrAddPointsToTheNamedOne()
         {
+            AddEmptyPursuitEntry();
             int iUpdates = 0;
             Tracker.OnRuntimeDataUpdated += _ => iUpdates++;
             m_scene.Listener.CheatAddPursuitPoints("Pursuit_Nobody", 500);
