@@ -92,6 +92,9 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
         {
             DisposePursuitData();
             StopSpellTracking();
+            StopResourceStatTracking();
+            ProgressionSaveData.s_onPlayerProgressionInitialized -= LoadCustomizationPiecesAfterProgressionLoaded;
+            RemoveEventListener(true);
 
             if (m_statTracker != null)
             {

@@ -143,6 +143,16 @@ namespace Tests
             Tracker.StopStatTracking(true, false);
 
             Assert.Equal(new[] { 1, 50, 50, 20, 4, 6 }, Lifetime("fireballUsed", "experienceGained", "creditGained", "goldSpent", "healthGained", "shieldHealthGained"));
+
+            // A listener destroyed in a run is reached by no game event and no progression load.
+            m_scene.liObjects.Remove(m_scene.Listener.gameObject);
+            Tracker.StartStatTracking();
+            m_scene.Listener.gameObject.SendMessage("OnDestroy");
+            Controller.ModifyResource(ResourceType.Gold, -10);
+            m_scene.Kill("slime", Defeat);
+            ProgressionSaveData.LoadPlayerProgression();
+            Tracker.StopStatTracking(true, false);
+            Assert.Equal(new[] { 20, 0 }, Lifetime("goldSpent", "slimeDestroyed"));
         }
 
         [Fact]
