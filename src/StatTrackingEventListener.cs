@@ -611,7 +611,7 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
                 return;
 
             // Fractional healing is truncated, so 2.9 adds 2.
-            m_runtimeStats.ModifyStat(m_healthGainedStatSO, (int)_event.m_fActualModifyAmount);
+            m_runtimeStats?.ModifyStat(m_healthGainedStatSO, (int)_event.m_fActualModifyAmount);
         }
 
         private void OnEntityGainedShield(EntityGainedShieldEvent _event)
@@ -619,7 +619,7 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
             if (!_event.m_entitySender.bIsPlayerEntity)
                 return;
 
-			m_runtimeStats.ModifyStat(m_shieldHealthGainedStatSO, (int)_event.m_fShieldAmountGained);
+			m_runtimeStats?.ModifyStat(m_shieldHealthGainedStatSO, (int)_event.m_fShieldAmountGained);
         }
         
         private void CalculateLostGold()

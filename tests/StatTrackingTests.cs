@@ -141,6 +141,9 @@ namespace Tests
             Raise(new EntityGainedShieldEvent { m_entitySender = Get("player"), m_fShieldAmountGained = 6f });
             Raise(new EntityGainedShieldEvent { m_entitySender = Get("slime"), m_fShieldAmountGained = 8f });
             Tracker.StopStatTracking(true, false);
+            // Still in the dungeon after the run: heals and shields have no run to count into.
+            Raise(new EntityHitpointModifiedEvent { m_entitySender = Get("player"), m_fActualModifyAmount = 2f });
+            Raise(new EntityGainedShieldEvent { m_entitySender = Get("player"), m_fShieldAmountGained = 2f });
 
             Assert.Equal(new[] { 1, 50, 50, 20, 4, 6 }, Lifetime("fireballUsed", "experienceGained", "creditGained", "goldSpent", "healthGained", "shieldHealthGained"));
 
