@@ -91,9 +91,7 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
         void OnDestroy()
         {
             DisposePursuitData();
-            StopSpellTracking();
-            StopResourceStatTracking();
-            ProgressionSaveData.s_onPlayerProgressionInitialized -= LoadCustomizationPiecesAfterProgressionLoaded;
+            OnLifetimeStatsDisposed();
             RemoveEventListener(true);
 
             if (m_statTracker != null)
