@@ -19,7 +19,6 @@ using LB_Utility.Unity.EventManager;
 using LB_Utility.Unity.Math;
 using ELLEDEX.SaveLoad;
 using UnityEngine;
-using PlayerEntityController = ELLEDEX.Entities.PossessionSystem.PlayerEntityController;
 
 namespace ELLEDEX.StatTrackingSystem.EventListener
 {
