@@ -152,7 +152,7 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
             StopCombatStatTracking();
         }
 
-        private void OnLifetimeStatsLoaded(StatTrackingData obj)
+        private void OnLifetimeStatsLoaded(StatTrackingData _lifetimeStats)
         {
             // In the menu only pursuit levels load; in a run the spell, resource and customization
             // hooks are also attached.
