@@ -228,8 +228,8 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
             // This is the fraction of the current level already earned, in the range 0 to 1 while
             // the stored level matches the points. For example, 430 points at level 4 with 100 per
             // level gives 30 points into the level, which is 0.3.
-            var fPointsIntoLevel = m_iEarnedPursuitPoints - (m_iPursuitLevel * m_pursuitSO.iPursuitPointsPerLevel);
-            return fPointsIntoLevel / (float) m_pursuitSO.iPursuitPointsPerLevel;
+            var iPointsIntoLevel = m_iEarnedPursuitPoints - (m_iPursuitLevel * m_pursuitSO.iPursuitPointsPerLevel);
+            return iPointsIntoLevel / (float) m_pursuitSO.iPursuitPointsPerLevel;
         }
 
         public void Dispose()

@@ -662,8 +662,8 @@ namespace ELLEDEX.StatTrackingSystem.EventListener
 		private void TrackDefeatSpells(EntityDestroyedEvent _event)
 		{
 			EntityEffectHandler effectHandler= _event.m_entitySender.SubComponent<EntityEffectHandler>();
-			int iHandlerCount= effectHandler.liEffectGroupRemovalTimeline.Count;
-			for (int i=0; i < iHandlerCount; i++)
+			int iEffectGroupCount= effectHandler.liEffectGroupRemovalTimeline.Count;
+			for (int i=0; i < iEffectGroupCount; i++)
 			{
 				// Effects not originating from an AbilityBase, or abilities excluded from player
 				// spell tracking, add nothing to either defeat stat.
